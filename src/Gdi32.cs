@@ -1,0 +1,55 @@
+using System;
+using System.IO;
+using System.Runtime.InteropServices;
+using System.Reflection;
+using System.Drawing.Text;
+
+namespace BmLauncher
+{
+	internal class Gdi32
+	{
+		[DllImport("gdi32.dll")]
+		private static extern IntPtr AddFontMemResourceEx(IntPtr pbFont, uint cbFont,
+			IntPtr pdv, [In] ref uint pcFonts);
+
+		/// <summary>
+		/// Loads all TrueType fonts embedded as resources in the calling assembly.
+		/// </summary>
+		/// <returns></returns>
+		public static unsafe PrivateFontCollection LoadFontsFromResource()
+		{
+			PrivateFontCollection FontCollection = new PrivateFontCollection();
+			// GetCallingAssembly returns the assembly of the method that called this one, so fonts
+			// are read from the caller rather than necessarily from this assembly.
+			Assembly ass = Assembly.GetCallingAssembly();
+			String[] names = ass.GetManifestResourceNames();
+
+			foreach (String res in names)
+			{
+				if (res.ToLower().EndsWith(".ttf"))
+				{
+					Stream stream = ass.GetManifestResourceStream(res);
+					byte[] bytes = new byte[stream.Length];
+					// A single Read is assumed to fill the whole buffer.
+					stream.Read(bytes, 0, (int)stream.Length);
+					stream.Close();
+
+					fixed (byte* pFontData = bytes)
+					{
+						// The font is registered twice: once with this private collection for
+						// drawing through GDI+, and once with the process through GDI.
+						FontCollection.AddMemoryFont((IntPtr)pFontData, bytes.Length);
+
+						uint dummy = 0;
+						// The count of fonts installed is written to dummy and ignored, as is the
+						// returned handle.
+						AddFontMemResourceEx((IntPtr)pFontData, (uint)bytes.Length, IntPtr.Zero, ref dummy);
+					}
+				}
+			}
+
+			return FontCollection;
+		}
+	}
+
+}
