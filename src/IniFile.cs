@@ -186,6 +186,7 @@ namespace BmLauncher
 
                     foreach (IniValue iv in val)
                     {
+                        Console.WriteLine(iv.GetValueString());
                     }
                 }
             }

@@ -181,16 +181,16 @@ namespace BmLauncher
             iniLocale = new IniFile();
             // The locale file name is the config file name with its extension replaced by the
             // mapped culture. A config "Launcher.ini" with culture "Int" becomes "Launcher.Int",
-            // read from localePath + "Int\".
+            // read from the folder "Int" under localePath.
             String @string = System.IO.Path.ChangeExtension(localeConfigFile, "." + foundCulture);
             // If the mapped locale file fails to load, the user is told and the "Int" locale is
             // tried. If that also fails, the application exits and every later step of
             // initialisation is skipped, leaving fonts and defaults unset.
-            if( !iniLocale.Read(localePath + foundCulture + @"\" + @string, null) )
+            if( !iniLocale.Read(localePath + foundCulture + System.IO.Path.DirectorySeparatorChar + @string, null) )
             {
-                MessageBox.Show("Failed to load file \"" + localePath + foundCulture + @"\" + @string + "\"");
+                MessageBox.Show("Failed to load file \"" + localePath + foundCulture + System.IO.Path.DirectorySeparatorChar + @string + "\"");
                 @string = System.IO.Path.ChangeExtension(localeConfigFile, ".Int");
-                if (!iniLocale.Read(localePath + @"Int\" + @string, null))
+                if (!iniLocale.Read(localePath + "Int" + System.IO.Path.DirectorySeparatorChar + @string, null))
                 {
                     Application.Exit();
                     return;

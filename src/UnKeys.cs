@@ -44,8 +44,7 @@ namespace BmLauncher
         public static string MapVKeyToUnKey(int vKeyCode)
         {
             // Linear scan in table order, so the first entry with a matching code wins. Codes
-            // absent from the table (e.g. 0x31 to 0x38, the digits one to eight) fall through to
-            // "Unbound".
+            // absent from the table fall through to "Unbound".
             foreach (VKeyUnKey entry in keys)
             {
                 if (vKeyCode == entry.GetVKey())
@@ -135,6 +134,14 @@ namespace BmLauncher
             new VKeyUnKey(0x002D, "Insert", ""),
             new VKeyUnKey(0x002E, "Delete", ""),
             new VKeyUnKey(0x0030, "Zero", ""),
+            new VKeyUnKey(0x0031, "One", ""),
+            new VKeyUnKey(0x0032, "Two", ""),
+            new VKeyUnKey(0x0033, "Three", ""),
+            new VKeyUnKey(0x0034, "Four", ""),
+            new VKeyUnKey(0x0035, "Five", ""),
+            new VKeyUnKey(0x0036, "Six", ""),
+            new VKeyUnKey(0x0037, "Seven", ""),
+            new VKeyUnKey(0x0038, "Eight", ""),
             new VKeyUnKey(0x0039, "Nine", ""),
             new VKeyUnKey(0x0041, "A", ""),
             new VKeyUnKey(0x0042, "B", ""),
