@@ -605,8 +605,8 @@ namespace BmLauncher
 				supportsNVAAMode[ii] = false;
 			}
 			
-			// Default is always available, even off NVIDIA hardware or after a failure.
-			supportsNVAAMode[(int)MSAASettingIndex.Default] = true;
+			// Disabled is always available, even off NVIDIA hardware or after a failure.
+			supportsNVAAMode[(int)MSAASettingIndex.MSAA_Index_Disabled] = true;
 			supportsNVAA = false;
 
 			if (Manager.Adapters.Count == 0)
@@ -632,38 +632,38 @@ namespace BmLauncher
 				if (minQual2x >= 0)
 				{
 					supportsNVAA = true;
-					supportsNVAAMode[(int)MSAASettingIndex.NV2x] = true;
+					supportsNVAAMode[(int)MSAASettingIndex.MSAA_Index_2x] = true;
 				}
 
 				// Mark sufficient 4x support.
 				if (minQual4x >= 0)
 				{
 					supportsNVAA = true;
-					supportsNVAAMode[(int)MSAASettingIndex.NV4x] = true;
+					supportsNVAAMode[(int)MSAASettingIndex.MSAA_Index_4x] = true;
 				}
 
 				// The enhanced modes build on 4x and 8x sampling and also need enough quality
 				// levels: 8x MSAA needs at least two at 4x, 16x at least four.
 				if (minQual4x >= 2)
 				{
-					supportsNVAAMode[(int)MSAASettingIndex.NV8xMSAA] = true;
+					supportsNVAAMode[(int)MSAASettingIndex.MSAA_Index_8x] = true;
 				}
 
 				if (minQual4x >= 4)
 				{
-					supportsNVAAMode[(int)MSAASettingIndex.NV16xMSAA] = true;
+					supportsNVAAMode[(int)MSAASettingIndex.MSAA_Index_16x] = true;
 				}
 
-				// Mark sufficient 8x support.
+				// Mark sufficient 8x sampling support (8xQ).
 				if (minQual8x >= 0)
 				{
 					supportsNVAA = true;
-					supportsNVAAMode[(int)MSAASettingIndex.NV8x] = true;
+					supportsNVAAMode[(int)MSAASettingIndex.MSAA_Index_8xQ] = true;
 				}
 
 				if (minQual8x >= 2)
 				{
-					supportsNVAAMode[(int)MSAASettingIndex.NV8xTXAA] = true;
+					supportsNVAAMode[(int)MSAASettingIndex.MSAA_Index_16xQ] = true;
 				}
 			}
 			catch(Exception)

@@ -48,7 +48,27 @@ namespace BmLauncher
 				}
 			}
 
+			RefreshMonoFontMap(FontCollection);
 			return FontCollection;
+		}
+
+		[DllImport("libpangoft2-1.0.so.0")]
+		private static extern void pango_fc_font_map_config_changed(IntPtr fontMap);
+
+		/// <summary>
+		/// Under Mono, libgdiplus hands a private collection's font set to Pango before any font is
+		/// added, and Pango keeps the empty list it read then, so text in these fonts would draw as
+		/// boxes. Telling Pango that the set changed makes it read the added fonts.
+		/// </summary>
+		private static void RefreshMonoFontMap(PrivateFontCollection collection)
+		{
+			if (Type.GetType("Mono.Runtime") != null)
+			{
+				// libgdiplus' GpFontCollection starts with its fontset, config and Pango font map.
+				IntPtr native = (IntPtr)typeof(FontCollection).GetField("_nativeFontCollection",
+					BindingFlags.NonPublic | BindingFlags.Instance).GetValue(collection);
+				pango_fc_font_map_config_changed(Marshal.ReadIntPtr(native, 2 * IntPtr.Size));
+			}
 		}
 	}
 

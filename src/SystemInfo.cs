@@ -225,7 +225,7 @@ namespace BmLauncher
 			string sysRoot = GetPropertyString(osInfo, "WindowsDirectory");
 
 			// Vista Performance Score
-			string dataStorePath = sysRoot + "\\Performance\\WinSAT\\DataStore";
+			string dataStorePath = Path.Combine(sysRoot ?? "", "Performance", "WinSAT", "DataStore");
 			
 			if (Directory.Exists(dataStorePath))
 			{

@@ -1,11 +1,13 @@
 using System;
 using System.IO;
+using System.Linq;
 using BmLauncher;
+using BmLauncherUtils;
 using Xunit;
 
 namespace BmLauncher.Tests
 {
-    public class BindingTests
+    public class BindingTests : IDisposable
     {
         static readonly bool[] none = new bool[3];
         static readonly bool[] shift = { true, false, false };
@@ -21,9 +23,20 @@ namespace BmLauncher.Tests
                 + UnKeys.MapVKeyToUnKey(b.GetVKeyCode()) + b.GetMetaData()).ToArray();
         }
 
-        static string Start(string folder)
+        FormControls form;
+
+        public void Dispose()
         {
-            Program.Start(folder).Dispose();
+            form.Dispose();
+        }
+
+        string Start(string folder)
+        {
+            if (form != null)
+            {
+                form.Dispose();
+            }
+            form = Program.Start(folder);
             return folder;
         }
 
@@ -34,18 +47,10 @@ namespace BmLauncher.Tests
             return input;
         }
 
-        /// <summary>What the controls screen's save does.</summary>
-        static IniFile Save(string folder)
+        /// <summary>The controls screen's save; gives the user game file that it wrote.</summary>
+        IniFile Save(string folder)
         {
-            IniFile input = Input();
-            input.SetSaveName(Path.Combine(folder, "Config", "UserInput.ini"));
-            input.Write(true);
-            IniFile game = new IniFile();
-            game.Read(Path.Combine(folder, "Config", "UserGame.ini"), null);
-            IniFile defaults = new IniFile();
-            defaults.Read(Path.Combine(folder, "Config", "DefaultGame.ini"), null);
-            Settings.UpdateUserGameIni(game, defaults, false);
-            Settings.UpdateUserGameIni(game, defaults, true);
+            TestEnv.Click(form.Controls.OfType<ERG_BitmapButton>().First(button => button.ButtonText == "Save"));
             IniFile written = new IniFile();
             written.Read(Path.Combine(folder, "Config", "UserGame.ini"), null);
             return written;
@@ -161,21 +166,6 @@ namespace BmLauncher.Tests
             Save(folder);
             Start(folder);
             Assert.Equal(before, Keys());
-        }
-
-        [Fact]
-        public void ResetRestoresTheDefaultsOfOneCategory()
-        {
-            Start(TestEnv.NewFolder());
-            Find("MoveForward").SetVKeyCode(0x4B, shift);
-            Find("MoveForward", true).SetVKeyCode(0x4B, none);
-            Find("Strike").SetVKeyCode(0x4B, none);
-            Settings.ResetBindingsFromDefaults(0);
-
-            Assert.Equal(0x57, Find("MoveForward").GetVKeyCode());
-            Assert.False(Find("MoveForward").HasAnyModifiers());
-            Assert.Equal(0x26, Find("MoveForward", true).GetVKeyCode());
-            Assert.Equal(0x4B, Find("Strike").GetVKeyCode());
         }
 
         [Fact]

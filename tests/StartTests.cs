@@ -1,3 +1,4 @@
+using System.Drawing;
 using System.IO;
 using BmLauncher;
 using Xunit;
@@ -6,6 +7,28 @@ namespace BmLauncher.Tests
 {
     public class StartTests
     {
+        /// <summary>The dark pixels of a text drawn in the font.</summary>
+        static int Ink(Font font)
+        {
+            int ink = 0;
+            using (Bitmap bitmap = new Bitmap(160, 32))
+            {
+                using (Graphics graphics = Graphics.FromImage(bitmap))
+                {
+                    graphics.Clear(Color.White);
+                    graphics.DrawString("Move Wg", font, Brushes.Black, 0, 0);
+                }
+                for (int y = 0; y < bitmap.Height; y++)
+                {
+                    for (int x = 0; x < bitmap.Width; x++)
+                    {
+                        ink += bitmap.GetPixel(x, y).R < 128 ? 1 : 0;
+                    }
+                }
+            }
+            return ink;
+        }
+
         [Fact]
         public void InstallerLanguagePicksTheCultureAndTheShippedFilesGiveTheRest()
         {
@@ -22,7 +45,12 @@ namespace BmLauncher.Tests
                 Assert.Equal(@"Binaries\GameDev.exe", Settings.GetGameDevExeName());
                 Assert.Equal("-log", Settings.GetGameDevCommandLine());
                 Assert.Equal(@"Binaries\Dev.txt", Settings.GetCheckDevFileName());
-                Assert.StartsWith("DejaVu", Settings.GetButtonFont().FontFamily.Name);
+                Font embedded = Settings.GetButtonFont();
+                Assert.StartsWith("DejaVu", embedded.FontFamily.Name);
+                // Drawn in the embedded font, the text takes about as much ink as in the same family
+                // installed on this machine (not the empty boxes of a font that failed to load).
+                int installed = Ink(new Font(embedded.FontFamily.Name, embedded.Size, embedded.Style, embedded.Unit));
+                Assert.InRange(Ink(embedded), installed * 4 / 5, installed * 6 / 5);
                 Assert.Equal(34, Settings.Bindings.GetItems().Count);
                 Assert.Equal("Move Forward", Settings.Bindings.GetItems()[0].DisplayName);
             }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Windows.Forms;
 using BmLauncher;
 
 namespace BmLauncher.Tests
@@ -28,6 +29,17 @@ namespace BmLauncher.Tests
         public static FormControls Start()
         {
             return Program.Start(NewFolder());
+        }
+
+        class Clicker : Control
+        {
+            public void ClickOn(Control control) { InvokeOnClick(control, EventArgs.Empty); }
+        }
+
+        /// <summary>Clicks the control as the mouse would.</summary>
+        public static void Click(Control control)
+        {
+            new Clicker().ClickOn(control);
         }
     }
 }
