@@ -42,12 +42,6 @@ namespace BmLauncherUtils
 			base.OnMouseLeave(e);
 		}
 
-		protected override void OnEnabledChanged(EventArgs e)
-		{
-			Invalidate();
-			base.OnEnabledChanged(e);
-		}
-
 		protected override void OnPaint(PaintEventArgs e)
 		{
 			// The mouse is asked where it is rather than tracked, so a button that was under it when

@@ -31,12 +31,6 @@ namespace BmLauncherUtils
 			base.OnTextChanged(e);
 		}
 
-		protected override void OnEnabledChanged(EventArgs e)
-		{
-			Invalidate();
-			base.OnEnabledChanged(e);
-		}
-
 		protected override void OnPaint(PaintEventArgs e)
 		{
 			using (StringFormat format = new StringFormat())
