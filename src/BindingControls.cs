@@ -200,6 +200,7 @@ namespace BmLauncher
 			}
 			// Controls are restored whether the dialog returned OK or was cancelled.
 			parent.DarkenControls(false);
+			formGetKey.Dispose();
 		}
 
 		void ButtonSecondaryClick(Object sender, EventArgs e)
@@ -220,6 +221,7 @@ namespace BmLauncher
 				}
 			}
 			parent.DarkenControls(false);
+			formGetKey.Dispose();
 
 		}
 	}

@@ -143,7 +143,7 @@ namespace BmLauncher
 			vDevMode.dmFormName = new string(new char[32]);
 			vDevMode.dmSize = (short)Marshal.SizeOf(vDevMode);
 			
-			DEVMODE1 currMode = new DEVMODE1();							// desktop device mode
+			DEVMODE1 currMode = vDevMode;								// desktop device mode, sized like vDevMode
 			// Mode -1 asks for the current desktop settings of the primary display.
 			User32.EnumDisplaySettings(null, -1, ref currMode);
 

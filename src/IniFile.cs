@@ -161,6 +161,10 @@ namespace BmLauncher
         public void CopySectionFromRename(IniFile other, string sectionName, string oldKeyName, string newKeyName)
         {
             IniSection otherSection = other.GetSection(sectionName);
+            if (otherSection == null)
+            {
+                return;
+            }
             if (!sections.ContainsKey(sectionName))
             {
                 IniSection section = (IniSection)otherSection.CloneRename(oldKeyName, newKeyName);
@@ -372,6 +376,9 @@ namespace BmLauncher
             catch (FormatException)
             {
             }
+            catch (OverflowException)
+            {
+            }
             return defVal;
         }
 
@@ -395,6 +402,9 @@ namespace BmLauncher
                 }
             }
             catch (FormatException)
+            {
+            }
+            catch (OverflowException)
             {
             }
             return defVal;
@@ -572,7 +582,8 @@ namespace BmLauncher
         /// <summary>
         /// Splits "key = value &lt;metatag&gt; tag ;comment". The comment is cut at the first ';'
         /// unless that ';' directly follows '=', in which case no comment is split off at all. The
-        /// tag is taken after the last occurrence of the meta tag. Lines without '=' are ignored.
+        /// tag is taken after the last occurrence of the meta tag. Lines without '=' are ignored, as
+        /// are lines whose first ';' comes before the '=', which are all comment.
         /// </summary>
         public void ParseKeyValue(IniSection sect, string line, IniKeyFilter[] keyFilter)
         {
@@ -589,7 +600,7 @@ namespace BmLauncher
                     comment = line.Substring(cpos, line.Length - cpos);
                     line = line.Substring(0, cpos);
                 }
-                if (line.Length > 0)
+                if (line.Length > pos)
                 {
                     string key = line.Substring(0, pos);
                     ++pos;
@@ -632,31 +643,37 @@ namespace BmLauncher
                 string secKey = "[]";
                 string line;
                 IniSection sect = null;
-                StreamReader stream = new StreamReader(configFile.FullName);
-                while ((line = stream.ReadLine()) != null)
+                using (StreamReader stream = new StreamReader(configFile.FullName))
                 {
-                    // A header identical to the current section header is not treated as a new
-                    // header and goes to ParseKeyValue instead.
-                    if (line.StartsWith("[") && line.EndsWith("]") && line != secKey)
+                    while ((line = stream.ReadLine()) != null)
                     {
-                        secKey = line;
-                        if (IniKeyFilter.FilterSection(keyFilter, secKey))
+                        // A header identical to the current section header is not treated as a new
+                        // header and goes to ParseKeyValue instead.
+                        if (line.StartsWith("[") && line.EndsWith("]") && line != secKey)
                         {
-                            sect = GetSection(secKey);
-                            if (sect == null)
+                            secKey = line;
+                            if (IniKeyFilter.FilterSection(keyFilter, secKey))
                             {
-                                sect = new IniSection(secKey);
-                                AddSection(secKey, sect);
+                                sect = GetSection(secKey);
+                                if (sect == null)
+                                {
+                                    sect = new IniSection(secKey);
+                                    AddSection(secKey, sect);
+                                }
+                            }
+                            else
+                            {
+                                sect = null;
                             }
                         }
-                    }
-                    else
-                    {
-                        // Lines before the first accepted header are passed with sect still null.
-                        ParseKeyValue(sect, line, keyFilter);
+                        else if (sect != null)
+                        {
+                            // Lines before the first accepted header, or under a rejected one, are
+                            // dropped.
+                            ParseKeyValue(sect, line, keyFilter);
+                        }
                     }
                 }
-                stream.Close();
 
                 return true;
             }

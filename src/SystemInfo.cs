@@ -26,7 +26,7 @@ namespace BmLauncher
 																	// but for error checking we maintain this separately. 32/64
 		int osVersion;												// The major version number of the OS.
 		int osTotalMem;												// The memory amount in kilobytes available to the OS.
-		int vidTotalMem;											// The memory amount in bytes available to the Video card.
+		long vidTotalMem;											// The memory amount in bytes available to the Video card.
 		string gpuName;
 		int numGPUs;
 
@@ -147,8 +147,8 @@ namespace BmLauncher
 			cpuAddressWidth = GetPropertyInt(cpuInfo, "AddressWidth");
 			// Over several processors the highest CurrentClockSpeed wins; a missing value yields
 			// -1 from every instance and so stays -1.
-			cpuClockSpeed = GetPropertyIntBest(cpuInfo, "CurrentClockSpeed", true);
-			cpuCores = GetPropertyIntBest(cpuInfo, "NumberOfCores", true);
+			cpuClockSpeed = (int)GetPropertyIntBest(cpuInfo, "CurrentClockSpeed", true);
+			cpuCores = (int)GetPropertyIntBest(cpuInfo, "NumberOfCores", true);
 			// NumberOfCores may be missing or unparsable, which GetPropertyIntBest reports as -1;
 			// two cores is assumed then so callers never see a count below one.
 			if (cpuCores < 1) cpuCores = 2;
@@ -166,7 +166,7 @@ namespace BmLauncher
 
 			// There are multiple "TOTALVISIBLEMEMORYSIZE" it seems!
 			// Just picking the largest so far.
-			osTotalMem = GetPropertyIntBest(osInfo, "TotalVisibleMemorySize", true);
+			osTotalMem = (int)GetPropertyIntBest(osInfo, "TotalVisibleMemorySize", true);
 
 			// Obtain video memory
 			if (vidInfo != null)
@@ -242,9 +242,9 @@ namespace BmLauncher
 					// case.
 					if (fi.Extension.ToUpper().CompareTo(".XML") == 0)
 					{
-						DateTime currTime = fi.LastAccessTime;
+						DateTime currTime = fi.LastWriteTime;
 						
-						// The >= lets a later file with an equal access time replace an earlier
+						// The >= lets a later file with an equal write time replace an earlier
 						// one, so on a tie the file listed last wins.
 						if (currTime >= lastestTime)
 						{
@@ -256,9 +256,10 @@ namespace BmLauncher
 				
 				if (latestWinsat != null)
 				{
+					XmlTextReader xml = null;
 					try
 					{
-						XmlTextReader xml = new XmlTextReader(latestWinsat.FullName);
+						xml = new XmlTextReader(latestWinsat.FullName);
 						xml.XmlResolver = null;
 						// This first Read consumes the opening node, typically the XML
 						// declaration, before the scan loop starts.
@@ -349,6 +350,10 @@ namespace BmLauncher
 						}
 					}
 					catch (XmlException) { }
+					finally
+					{
+						if (xml != null) xml.Close();
+					}
 				}
 			}
 		}
@@ -566,9 +571,9 @@ namespace BmLauncher
 		/// <param name="propertyName"></param>
 		/// <param name="select_highest"></param>
 		/// <returns></returns>
-		public int GetPropertyIntBest(ArrayList info, string propertyName, bool select_highest)
+		public long GetPropertyIntBest(ArrayList info, string propertyName, bool select_highest)
 		{
-			int bestVal = 0;
+			long bestVal = 0;
 			int valId = 0;
 			
 			foreach(PropertyData pd in info)
@@ -576,7 +581,7 @@ namespace BmLauncher
 				// One lookup is made per entry in info, not per matching property, so indexes past
 				// the last match return -1; with select_highest false those -1 values win the
 				// minimum.
-				int val = GetPropertyInt(info, propertyName, valId);
+				long val = GetPropertyInt(info, propertyName, valId);
 				
 				// The first lookup always seeds bestVal, so an empty list returns 0 while a list
 				// lacking the property returns -1.
@@ -603,19 +608,20 @@ namespace BmLauncher
 		/// <returns></returns>
 		public int GetPropertyInt(ArrayList info, string propertyName)
 		{
-			return GetPropertyInt(info, propertyName, 0);
+			return (int)GetPropertyInt(info, propertyName, 0);
 		}
 		
 		/// <summary>
 		/// Retrieves the value of the property_index-th instance of property named propertyName
-		/// from the collection of properties info and casts the result to an integer before
-		/// returning it.  Returns -1 if the property is not present or does not parse as an int.
+		/// from the collection of properties info and casts the result to a long before
+		/// returning it, so that unsigned 32-bit values such as AdapterRAM fit.  Returns -1 if the
+		/// property is not present or does not parse as a long.
 		/// </summary>
 		/// <param name="info"></param>
 		/// <param name="propertyName"></param>
 		/// <param name="property_index"></param>
 		/// <returns></returns>
-		public int GetPropertyInt(ArrayList info, string propertyName, int property_index)
+		public long GetPropertyInt(ArrayList info, string propertyName, int property_index)
 		{
 			string val = GetPropertyString(info, propertyName, property_index);
 
@@ -624,7 +630,7 @@ namespace BmLauncher
 			{
 				try
 				{
-					return int.Parse(val);
+					return long.Parse(val);
 				}
 				catch (Exception)
 				{

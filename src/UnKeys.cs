@@ -33,7 +33,7 @@ namespace BmLauncher
 
             public string GetUIKey()
             {
-                return unKey;
+                return uiKey;
             }
         }
         /// <summary>

@@ -3,7 +3,7 @@
  * src/Gdi32.cs), which have no library under Mono. src/App.config maps them here.
  *   EnumDisplaySettingsA: the display modes listed in env STUB_DISPLAY_MODES
  *     ("WIDTHxHEIGHTxBITS,..."; the first is the desktop's and the answer for mode -1), or a plain
- *     monitor's list when unset.
+ *     monitor's list when unset. Like Windows, it fails when dmSize is below the structure's size.
  *   GetKeyboardLayoutNameA: env STUB_KEYBOARD_LAYOUT, 00000409 (US) when unset.
  *   AddFontMemResourceEx: accepts the font, returning a handle and a count of 1.
  * The variables are read at each call, so a run can change them as it goes.
@@ -29,12 +29,14 @@ typedef struct
 static const char *plainMonitorModes =
 	"1920x1080x32,800x600x32,1024x768x32,1280x720x32,1280x1024x32,1600x900x32";
 
-/* Mode -1 (the current settings) is the first listed; returns 0 past the last mode. */
+/* Mode -1 (the current settings) is the first listed; returns 0 past the last mode or for an unsized devMode. */
 int EnumDisplaySettingsA(const char *deviceName, int modeNum, DEVMODE1 *devMode)
 {
 	const char *modes = getenv("STUB_DISPLAY_MODES");
 	int width, height, bits;
 
+	if (devMode->dmSize < (short)sizeof(DEVMODE1))
+		return 0;
 	if (modes == NULL)
 		modes = plainMonitorModes;
 	if (modeNum < 0)

@@ -186,11 +186,12 @@ namespace BmLauncher.Tests
             }
         }
 
-        /// <summary>One GPU of vramMB: PhysX needs its hardware and over 512 MB; GRB only the memory.</summary>
+        /// <summary>One GPU of vramMB (AdapterRAM is unsigned, so up to 4 GB): PhysX needs its hardware and over 512 MB; GRB only the memory.</summary>
         [Theory]
         [InlineData(false, 1024, 0, true)]
         [InlineData(true, 512, 0, false)]
         [InlineData(true, 513, 1, true)]
+        [InlineData(true, 3072, 1, true)]
         public void PhysXDefaultsFollowTheHardwareAndASingleGpusMemory(bool physX, int vramMB, int level, bool grb)
         {
             PhysXSDK.HardwarePresent = physX;

@@ -94,6 +94,14 @@ namespace BmLauncher.Tests
             Assert.True(ini.SetValue("[S]", "New", "n", 5) == false && ini.GetValueCount("[S]", "New") == 1);
         }
 
+        [Fact]
+        public void NumbersOutOfRangeGiveTheDefault()
+        {
+            IniFile ini = Load("[S]\nI=99999999999\nF=1e50\n");
+            Assert.Equal(7, ini.GetValueInt("[S]", "I", 7));
+            Assert.Equal(0.5f, ini.GetValueFloat("[S]", "F", 0.5f));
+        }
+
         [Theory]
         [InlineData("K = v :META: t ;c", "v", "K=v:META:t;c")]
         [InlineData("K=;x", ";x", "K=;x")]
@@ -134,17 +142,24 @@ namespace BmLauncher.Tests
             Assert.Equal("2", game.GetValueString("[G]", "Version", null));
             Assert.Equal(new[] { "d1", "d2" }, defaults.GetValueStringArray("[G]", "Map"));
             Assert.False(defaults.HasValue("[G]", "Map2"));
+
+            // Defaults lacking the section leave the game's as it is.
+            game.CopySectionFromRename(new IniFile(), "[G]", "Map", "Map2");
+            game.CopySectionFromRename(defaults, "[None]", "Map", "Map2");
+            Assert.Equal(new[] { "d1", "d2" }, game.GetValueStringArray("[G]", "Map2"));
+            Assert.False(game.HasSection("[None]"));
         }
 
         [Fact]
         public void KeyFilterKeepsTheNamedSectionsAndKeys()
         {
             string file = Path.GetTempFileName();
-            File.WriteAllText(file, "[A]\nK=1\nL=2\n[B]\nN=3\n[C]\n.M=4\n");
+            // K before any header and K under the dropped [B] are dropped with it.
+            File.WriteAllText(file, "K=0\n[A]\nK=1\nL=2\n[B]\nN=3\nK=5\n[C]\n.M=4\n");
             IniFile ini = new IniFile();
             ini.Read(file, new[] { new IniKeyFilter("[A]"), new IniKeyFilter("K"), new IniKeyFilter("[C]"), new IniKeyFilter("M") });
 
-            Assert.Equal("1", ini.GetValueString("[A]", "K", null));
+            Assert.Equal(new[] { "1" }, ini.GetValueStringArray("[A]", "K"));
             Assert.False(ini.HasValue("[A]", "L") || ini.HasValue("[A]", "N"));
             Assert.False(ini.HasSection("[B]"));
             Assert.Equal("4", ini.GetValueString("[C]", "M", null));

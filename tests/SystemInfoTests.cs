@@ -68,12 +68,12 @@ namespace BmLauncher.Tests
             Assert.Null(si.GPUName);
         }
 
-        static string WinSAT(string dir, string name, string scores, DateTime accessed)
+        static string WinSAT(string dir, string name, string scores, DateTime written)
         {
             string store = Path.Combine(dir, "Performance", "WinSAT", "DataStore");
             Directory.CreateDirectory(store);
             File.WriteAllText(Path.Combine(store, name), "<?xml version=\"1.0\"?><WinSAT><WinSPR>" + scores + "</WinSPR></WinSAT>");
-            File.SetLastAccessTime(Path.Combine(store, name), accessed);
+            File.SetLastWriteTime(Path.Combine(store, name), written);
             return dir;
         }
 
@@ -84,6 +84,8 @@ namespace BmLauncher.Tests
             WinSAT(windir, "a.xml", "<SystemScore>5.9</SystemScore><DiskScore>4.5</DiskScore>", DateTime.Now);
             WinSAT(windir, "b.xml", "<SystemScore>2</SystemScore><DiskScore>2</DiskScore>", DateTime.Now.AddDays(-1));
             WinSAT(windir, "c.txt", "<SystemScore>3</SystemScore>", DateTime.Now.AddDays(1));
+            // The older assessment read last is still the older one.
+            File.SetLastAccessTime(Path.Combine(windir, "Performance", "WinSAT", "DataStore", "b.xml"), DateTime.Now.AddDays(2));
             SystemInfo si = Machine(windir, "proc/sys/kernel/osrelease", "6.1.7601\n");
             Directory.Delete(windir, true);
             Assert.Equal(5.9f, si.VistaScoreSystem);
