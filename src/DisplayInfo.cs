@@ -347,20 +347,20 @@ namespace BmLauncher
 
 			// Record the index of the mode closest to the supplied parameters with the desktop aspect,
 			// both at least as wide as and narrower than the supplied x resolution.
-			int closestFreater = modes.Count;
+			int closestGreater = modes.Count;
 			// modes.Count marks a slot as not yet found, for the priority order below.
 			int closestInScreen = modes.Count;
 
 			// We also record the modes with the closest aspect ratio in case we have to use them.
-			int closestWidthFreater = modes.Count;
-			int closestWidthInScreen = modes.Count;
+			int closestAspectGreater = modes.Count;
+			int closestAspectInScreen = modes.Count;
 
 			// Obtain the desktop's aspect ratio.
 			DEVMODE1 currMode = modes[desktopModeIndex];
 			float currModeAspect = (float)currMode.dmPelsWidth / (float)currMode.dmPelsHeight;
 
-			float closestWidth = float.MaxValue;
-			float closestHeight = float.MaxValue;
+			float closestAspectDiffInScreen = float.MaxValue;
+			float closestAspectDiffGreater = float.MaxValue;
 
 
 			// Loop through all modes until we locate the one closest
@@ -377,7 +377,7 @@ namespace BmLauncher
 				      	candidateModeAspect == currModeAspect) || matchDesktopAspect == false)
 				{
 						closestModeId = i;
-						closestFreater = i;
+						closestGreater = i;
 						break;
 				}
 
@@ -392,43 +392,43 @@ namespace BmLauncher
 						// widest of them.
 						closestInScreen = i;
 					}
-					else if (aspectDiff <= closestWidth)
+					else if (aspectDiff <= closestAspectDiffInScreen)
 					{
-						closestWidth = aspectDiff;
-						closestWidthInScreen = i;
+						closestAspectDiffInScreen = aspectDiff;
+						closestAspectInScreen = i;
 					}
 				}
 				else if (modes[i].dmPelsWidth >= xRes)
 				{
 					// Only the first, narrowest match at least as wide as xRes is kept.
-					if (candidateModeAspect == currModeAspect && closestFreater > i)
+					if (candidateModeAspect == currModeAspect && closestGreater > i)
 					{
-						closestFreater = i;
+						closestGreater = i;
 					}
-					else if (aspectDiff <= closestHeight)
+					else if (aspectDiff <= closestAspectDiffGreater)
 					{
-						closestHeight = aspectDiff;
-						closestWidthFreater = i;
+						closestAspectDiffGreater = aspectDiff;
+						closestAspectGreater = i;
 					}
 				}
 			}
 
 			// Select from the largest of the closest matches available.
-			if (closestFreater < modes.Count)
+			if (closestGreater < modes.Count)
 			{
-				closestModeId = closestFreater;
+				closestModeId = closestGreater;
 			}
 			else if (closestInScreen < modes.Count)
 			{
 				closestModeId = closestInScreen;
 			}
-			else if (closestWidthFreater < modes.Count)
+			else if (closestAspectGreater < modes.Count)
 			{
-				closestModeId = closestWidthFreater;
+				closestModeId = closestAspectGreater;
 			}
-			else if (closestWidthInScreen < modes.Count)
+			else if (closestAspectInScreen < modes.Count)
 			{
-				closestModeId = closestWidthInScreen;
+				closestModeId = closestAspectInScreen;
 			}
 
 			if (xRes != modes[closestModeId].dmPelsWidth)
@@ -493,7 +493,7 @@ namespace BmLauncher
 			if (!Manager.CheckDeviceMultiSampleType(adapterIx, DeviceType.Hardware, d3dFmt,
 				true, msType, out qualityIx, out baseQuality))
 			{
-				return( (int)(-1) );
+				return -1;
 			}
 
 			// The smaller quality count of windowed and fullscreen use is taken, so the result
@@ -503,7 +503,7 @@ namespace BmLauncher
 			if (!Manager.CheckDeviceMultiSampleType(adapterIx, DeviceType.Hardware, d3dFmt, false, msType,
 				out qualityIx, out baseQuality))
 			{
-				return (int)(-1);
+				return -1;
 			}
 
 			qualityLevels = System.Math.Min(qualityLevels, baseQuality);
