@@ -182,15 +182,15 @@ namespace BmLauncher
             // The locale file name is the config file name with its extension replaced by the
             // mapped culture. A config "Launcher.ini" with culture "Int" becomes "Launcher.Int",
             // read from the folder "Int" under localePath.
-            String @string = System.IO.Path.ChangeExtension(localeConfigFile, "." + foundCulture);
+            String localeFileName = System.IO.Path.ChangeExtension(localeConfigFile, "." + foundCulture);
             // If the mapped locale file fails to load, the user is told and the "Int" locale is
             // tried. If that also fails, the application exits and every later step of
             // initialisation is skipped, leaving fonts and defaults unset.
-            if( !iniLocale.Read(localePath + foundCulture + System.IO.Path.DirectorySeparatorChar + @string, null) )
+            if( !iniLocale.Read(localePath + foundCulture + System.IO.Path.DirectorySeparatorChar + localeFileName, null) )
             {
-                MessageBox.Show("Failed to load file \"" + localePath + foundCulture + System.IO.Path.DirectorySeparatorChar + @string + "\"");
-                @string = System.IO.Path.ChangeExtension(localeConfigFile, ".Int");
-                if (!iniLocale.Read(localePath + "Int" + System.IO.Path.DirectorySeparatorChar + @string, null))
+                MessageBox.Show("Failed to load file \"" + localePath + foundCulture + System.IO.Path.DirectorySeparatorChar + localeFileName + "\"");
+                localeFileName = System.IO.Path.ChangeExtension(localeConfigFile, ".Int");
+                if (!iniLocale.Read(localePath + "Int" + System.IO.Path.DirectorySeparatorChar + localeFileName, null))
                 {
                     Application.Exit();
                     return;
@@ -364,8 +364,6 @@ namespace BmLauncher
         {
             string section = "[Launcher.Settings]";
 
-            var procSpeed = systemInfo.CPUClockSpeed;
-
             int cpuCores = systemInfo.CPUCores;
 
 
@@ -442,16 +440,16 @@ namespace BmLauncher
             }
 
             // The float memory scores are whole numbers, so the cast to int loses nothing.
-            int aulPerfScore = (int)(sysMemConst + vidMemConst + cpuConst);
+            int perfScore = (int)(sysMemConst + vidMemConst + cpuConst);
 
             int presetSetting = 0;
-            int sectionsLow = iniLauncher.GetValueInt(section, "XPScoreMed", 4);
-            int sectionsHigh = iniLauncher.GetValueInt(section, "XPScoreHigh", 6);
+            int xpScoreMedium = iniLauncher.GetValueInt(section, "XPScoreMed", 4);
+            int xpScoreHigh = iniLauncher.GetValueInt(section, "XPScoreHigh", 6);
 
-            if (aulPerfScore >= sectionsLow)
+            if (perfScore >= xpScoreMedium)
             {
                 presetSetting++;
-                if (aulPerfScore >= sectionsHigh)
+                if (perfScore >= xpScoreHigh)
                 {
                     presetSetting++;
                 }
@@ -582,7 +580,7 @@ namespace BmLauncher
             char[] trimQuotes = "\"".ToCharArray();
             // A default of exactly "?" is replaced with "?key?", so a missing entry shows its own
             // key in the UI. Surrounding double quotes are stripped from the result.
-            string localeStr = iniLocale.GetValueString(localeSection, key, def != "?" ? def : "?" + key.ToString() + "?");
+            string localeStr = iniLocale.GetValueString(localeSection, key, def != "?" ? def : "?" + key + "?");
             if (localeStr != null)
             {
                 return localeStr.Trim(trimQuotes);
@@ -638,7 +636,7 @@ namespace BmLauncher
         public static string GetLocaleKeyString(string key, string def)
         {
             char[] trimQuotes = "\"".ToCharArray();
-            string localeStr = iniLocale.GetValueString(localeKeySection, key, def != "?" ? def : "?" + key.ToString() + "?");
+            string localeStr = iniLocale.GetValueString(localeKeySection, key, def != "?" ? def : "?" + key + "?");
             if (localeStr != null)
             {
                 return localeStr.Trim(trimQuotes);
@@ -675,10 +673,9 @@ namespace BmLauncher
             {
                 Binding defaultBind = defaultBindArray[index++];
 
-                Binding uiBinding = (Binding)bind;
-                if (uiBinding.GetCategory() == category)
+                if (bind.GetCategory() == category)
                 {
-                    uiBinding.SetVKeyCode(defaultBind.GetVKeyCode(), defaultBind.GetModifiers());
+                    bind.SetVKeyCode(defaultBind.GetVKeyCode(), defaultBind.GetModifiers());
                 }
             }
         }
@@ -692,7 +689,7 @@ namespace BmLauncher
             int instance = 0;
             for (int c = 0; c < defaultBindings.GetItems().Count; c++)
             {
-                Binding d_bind = (Binding)defaultBindings.GetItems()[c];
+                Binding d_bind = defaultBindings.GetItems()[c];
 
                 if (d_bind.GetMetaData().Contains("CI_ToggleCrouch"))
                 {
@@ -716,7 +713,7 @@ namespace BmLauncher
             // which introduced our own CI_ToggleCrouch bindings.
             for (int i = 0; i < bindings.GetItems().Count; i++)
             {
-                Binding curr_bind = (Binding)bindings.GetItems()[i];
+                Binding curr_bind = bindings.GetItems()[i];
 
                 //If there's already a CI_ToggleCrouch, just abort.
                 if (curr_bind.GetMetaData().Contains("CI_ToggleCrouch"))
@@ -729,7 +726,7 @@ namespace BmLauncher
             bool setting_value_index_zero = false;
             for (int i = 0; i < bindings.GetItems().Count; i++)
             {
-                Binding curr_bind = (Binding)bindings.GetItems()[i];
+                Binding curr_bind = bindings.GetItems()[i];
 
                 //Can't insert into an IEnumerable, so what we find CI_UseGrapple, we mark that we want to insert AFTER.
                 if (curr_bind.GetMetaData().Contains("CI_UseGrapple"))
@@ -832,7 +829,7 @@ namespace BmLauncher
                     break;
 
                 int group = curBinding.GetGroupIndex();
-                bool isNewGroup = (group >= 0);
+                bool isInGroup = (group >= 0);
                 bool isGroupLeader = false;
                 // Consecutive bindings with the same non-negative group index form a group, and
                 // the first one leads it. The same index appearing again after a different group
@@ -858,7 +855,7 @@ namespace BmLauncher
                 lastGroup = group;
 
                 // increment the group size
-                if (isNewGroup)
+                if (isInGroup)
                 {
                     groupLeader.IncrementGroupSize();
                     groupCount++;
@@ -872,9 +869,8 @@ namespace BmLauncher
             Binding currGroupLeader = null;
             // Each leader's long name is built from its followers' display names joined with "/",
             // for example "Up/Down/Left/Right". The leader's own display name is not included.
-            foreach (Binding bind in tempBindings.GetItems())
+            foreach (Binding curBinding in tempBindings.GetItems())
             {
-                Binding curBinding = (Binding)bind;
                 if (curBinding.IsGroupOwner())
                 {
                     // new leader
@@ -1112,8 +1108,6 @@ namespace BmLauncher
             iniGame.SetValue("[BmGame.RPlayerController]", Control_Icon_Key, "\"" + CI_LeftStick + "\"", CI_LeftStick_Index, "\t;CI_LeftStick");
             iniGame.SetValue("[BmGame.RPlayerController]", Control_Icon_Key, "\"" + CI_LeftStickLeftAndRight + "\"", CI_LeftStickLeftAndRight_Index, "\t;CI_LeftStickLeftAndRight");
 
-            char[] trimQuotes2 = "\"".ToCharArray();
-
             {
                 // The combined icons are read back from the map that was just written. They are
                 // filled only when both parts exist and neither is "Unassigned", joined with "&".
@@ -1127,8 +1121,8 @@ namespace BmLauncher
                 if (CI_Crouch_Value != null
                 && CI_Interact_Value != null)
                 {
-                    CI_Crouch_Value = CI_Crouch_Value.Trim(trimQuotes2);
-                    CI_Interact_Value = CI_Interact_Value.Trim(trimQuotes2);
+                    CI_Crouch_Value = CI_Crouch_Value.Trim(trimQuotes);
+                    CI_Interact_Value = CI_Interact_Value.Trim(trimQuotes);
                     if (CI_Crouch_Value != "Unassigned"
                     &&  CI_Interact_Value != "Unassigned")
                     {
@@ -1148,8 +1142,8 @@ namespace BmLauncher
                 if (CI_Crouch_Value != null
                 && CI_SilentTakeDown_Value != null)
                 {
-                    CI_Crouch_Value = CI_Crouch_Value.Trim(trimQuotes2);
-                    CI_SilentTakeDown_Value = CI_SilentTakeDown_Value.Trim(trimQuotes2);
+                    CI_Crouch_Value = CI_Crouch_Value.Trim(trimQuotes);
+                    CI_SilentTakeDown_Value = CI_SilentTakeDown_Value.Trim(trimQuotes);
 
                     if (CI_Crouch_Value != "Unassigned"
                     &&  CI_SilentTakeDown_Value != "Unassigned")
@@ -1172,8 +1166,8 @@ namespace BmLauncher
                 if (CI_Crouch_Value != null
                 && CI_SilentTakeDown_Value != null)
                 {
-                    CI_Crouch_Value = CI_Crouch_Value.Trim(trimQuotes2);
-                    CI_SilentTakeDown_Value = CI_SilentTakeDown_Value.Trim(trimQuotes2);
+                    CI_Crouch_Value = CI_Crouch_Value.Trim(trimQuotes);
+                    CI_SilentTakeDown_Value = CI_SilentTakeDown_Value.Trim(trimQuotes);
 
                     if (CI_Crouch_Value != "Unassigned"
                     &&  CI_SilentTakeDown_Value != "Unassigned")
@@ -1194,8 +1188,8 @@ namespace BmLauncher
                 if (CI_Crouch_Value != null
                 && CI_SilentTakeDown_Value != null)
                 {
-                    CI_Crouch_Value = CI_Crouch_Value.Trim(trimQuotes2);
-                    CI_SilentTakeDown_Value = CI_SilentTakeDown_Value.Trim(trimQuotes2);
+                    CI_Crouch_Value = CI_Crouch_Value.Trim(trimQuotes);
+                    CI_SilentTakeDown_Value = CI_SilentTakeDown_Value.Trim(trimQuotes);
 
                     if (CI_Crouch_Value != "Unassigned"
                     &&  CI_SilentTakeDown_Value != "Unassigned")
@@ -1215,7 +1209,7 @@ namespace BmLauncher
 
                 if (CI_SilentTakeDown_Value != null)
                 {
-                    CI_SilentTakeDown_Value = CI_SilentTakeDown_Value.Trim(trimQuotes2);
+                    CI_SilentTakeDown_Value = CI_SilentTakeDown_Value.Trim(trimQuotes);
 
                     if (CI_SilentTakeDown_Value != "Unassigned")
                     {
