@@ -167,14 +167,14 @@ namespace BmLauncher
             }
             if (!sections.ContainsKey(sectionName))
             {
-                IniSection section = (IniSection)otherSection.CloneRename(oldKeyName, newKeyName);
+                IniSection section = otherSection.CloneRename(oldKeyName, newKeyName);
                 sections.Add(sectionName, section);
             }
             else
             {
                 IniSection section = GetSection(sectionName);
                 section.RemoveValue(new IniKey(newKeyName));
-                IniSection cloneSection = (IniSection)otherSection.CloneRename(oldKeyName, newKeyName);
+                IniSection cloneSection = otherSection.CloneRename(oldKeyName, newKeyName);
                 section.MergeWith(cloneSection, false);
             }
         }
@@ -514,8 +514,7 @@ namespace BmLauncher
 
         public bool SetValueBool(string sectionKey, string valueKey, bool value, int index)
         {
-            string strVal = value.ToString();
-            return SetValue(sectionKey, valueKey, strVal, index);
+            return SetValue(sectionKey, valueKey, value.ToString(), index);
         }
 
         public bool SetValueBool(string sectionKey, string valueKey, bool value)
@@ -525,8 +524,7 @@ namespace BmLauncher
 
         public bool SetValueInt(string sectionKey, string valueKey, int value, int index)
         {
-            string strVal = value.ToString();
-            return SetValue(sectionKey, valueKey, strVal, index);
+            return SetValue(sectionKey, valueKey, value.ToString(), index);
         }
 
         public bool SetValueInt(string sectionKey, string valueKey, int value)
@@ -536,8 +534,7 @@ namespace BmLauncher
 
         public bool SetValueFloat(string sectionKey, string valueKey, float value, int index)
         {
-            string strVal = value.ToString();
-            return SetValue(sectionKey, valueKey, strVal, index);
+            return SetValue(sectionKey, valueKey, value.ToString(), index);
         }
 
         public bool SetValueFloat(string sectionKey, string valueKey, float value)
@@ -553,7 +550,7 @@ namespace BmLauncher
         {
             foreach (KeyValuePair<string, IniSection> pair in sections)
             {
-                IniSection section = (IniSection)pair.Value;
+                IniSection section = pair.Value;
                 stream.WriteLine(section.GetName());
                 section.Write(stream, writeMeta);
                 stream.WriteLine("");
@@ -625,7 +622,6 @@ namespace BmLauncher
                         IniValue iniVal = new IniValue(value, strTag, comment);
                         sect.AddValue(iniKey, iniVal);
                     }
-                    ++pos;
                 }
             }
         }
