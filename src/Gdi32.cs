@@ -18,17 +18,17 @@ namespace BmLauncher
 		/// <returns></returns>
 		public static unsafe PrivateFontCollection LoadFontsFromResource()
 		{
-			PrivateFontCollection FontCollection = new PrivateFontCollection();
+			PrivateFontCollection fontCollection = new PrivateFontCollection();
 			// GetCallingAssembly returns the assembly of the method that called this one, so fonts
 			// are read from the caller rather than necessarily from this assembly.
-			Assembly ass = Assembly.GetCallingAssembly();
-			String[] names = ass.GetManifestResourceNames();
+			Assembly assembly = Assembly.GetCallingAssembly();
+			String[] names = assembly.GetManifestResourceNames();
 
 			foreach (String res in names)
 			{
 				if (res.ToLower().EndsWith(".ttf"))
 				{
-					Stream stream = ass.GetManifestResourceStream(res);
+					Stream stream = assembly.GetManifestResourceStream(res);
 					byte[] bytes = new byte[stream.Length];
 					// A single Read is assumed to fill the whole buffer.
 					stream.Read(bytes, 0, (int)stream.Length);
@@ -38,7 +38,7 @@ namespace BmLauncher
 					{
 						// The font is registered twice: once with this private collection for
 						// drawing through GDI+, and once with the process through GDI.
-						FontCollection.AddMemoryFont((IntPtr)pFontData, bytes.Length);
+						fontCollection.AddMemoryFont((IntPtr)pFontData, bytes.Length);
 
 						uint dummy = 0;
 						// The count of fonts installed is written to dummy and ignored, as is the
@@ -48,8 +48,8 @@ namespace BmLauncher
 				}
 			}
 
-			RefreshMonoFontMap(FontCollection);
-			return FontCollection;
+			RefreshMonoFontMap(fontCollection);
+			return fontCollection;
 		}
 
 		[DllImport("libpangoft2-1.0.so.0")]

@@ -233,7 +233,7 @@ namespace BmLauncher
 				FileInfo[] fiWinSAT = diWinSAT.GetFiles();
 
 				// Find the data store with the latest date.
-				DateTime lastestTime = new DateTime(0);
+				DateTime latestTime = new DateTime(0);
 				FileInfo latestWinsat = null;
 				
 				foreach (FileInfo fi in fiWinSAT)
@@ -246,9 +246,9 @@ namespace BmLauncher
 						
 						// The >= lets a later file with an equal write time replace an earlier
 						// one, so on a tie the file listed last wins.
-						if (currTime >= lastestTime)
+						if (currTime >= latestTime)
 						{
-							lastestTime = currTime;
+							latestTime = currTime;
 							latestWinsat = fi;
 						}
 					}
@@ -679,8 +679,7 @@ namespace BmLauncher
 		/// <returns></returns>
 		public ArrayList GetInfo(string queryObject, ref int count)
 		{
-			ManagementObjectSearcher searchProcedure;
-			int i = 0;
+			ManagementObjectSearcher searcher;
 			ArrayList al = new ArrayList(); 
 			// count is reset up front so a failed query reports zero objects together with an
 			// empty list.
@@ -688,19 +687,17 @@ namespace BmLauncher
 			
 			try 
 			{
-				searchProcedure = new ManagementObjectSearcher("SELECT * FROM " + queryObject);
+				searcher = new ManagementObjectSearcher("SELECT * FROM " + queryObject);
 				
-				foreach (ManagementObject mo in searchProcedure.Get()) 
+				foreach (ManagementObject mo in searcher.Get()) 
 				{
 					count++;
-					// i counts the same objects as count and is never read.
-					i++;
 
-					foreach(PropertyData PC in mo.Properties)
+					foreach(PropertyData pd in mo.Properties)
 					{
 						// Properties of all returned objects go into one flat list; property names
 						// repeat once per object and the lookups above rely on that order.
-						al.Add(PC);
+						al.Add(pd);
 					}
 				} 
 			}
